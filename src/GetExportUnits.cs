@@ -32,13 +32,14 @@ namespace ZALDENIX.CALCULATION
                     if (sCurMeterStatus.Equals("5"))
                     {
                         // Rollover: the register's upper bound is taken as 1 followed by as many
-                        // zeros as the previous reading has characters. For a previous reading of
-                        // 9950 and a present reading of 30, that gives 10000-9950+30=80. Any
-                        // fractional digits lengthen the string and shift the bound.
+                        // zeros as the previous reading has characters (the rule GetUnits uses).
+                        // For a previous reading of 9950 and a present reading of 30, that gives
+                        // 10000-9950+30=80. Any fractional digits lengthen the string and shift
+                        // the bound.
                         int length = Convert.ToString(objclsGetExportUnits.dExpPreviousReading).Length;
                         string tmpstr = "1";
 
-                        tmpstr = tmpstr.PadRight(length, '0');
+                        tmpstr = tmpstr.PadRight(length + 1, '0');
 
                         double dExpIR = Convert.ToDouble(tmpstr);
                         double dExpTotalUsed = dExpIR - objclsGetExportUnits.dExpPreviousReading;
@@ -66,7 +67,7 @@ namespace ZALDENIX.CALCULATION
                         int length = Convert.ToString(objclsGetExportUnits.dExpPreviousReadingKVAH).Length;
                         string tmpstr = "1";
 
-                        tmpstr = tmpstr.PadRight(length, '0');
+                        tmpstr = tmpstr.PadRight(length + 1, '0');
 
                         double dExpIRKVAH = Convert.ToDouble(tmpstr);
                         double dExpTotalUsed = dExpIRKVAH - objclsGetExportUnits.dExpPreviousReadingKVAH;

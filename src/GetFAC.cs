@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using PGSQL = ZALDENIX.PGSQL.DAL;
+using ZALDENIX.PGSQL.DAL;
 using Npgsql;
 using System.Data;
 using System.Configuration;
@@ -478,7 +478,7 @@ namespace ZALDENIX.CALCULATION
         {
             try
             {
-                PGSQL.PGSqlConnection dbConnection = new PGSQL.PGSqlConnection((Convert.ToString(ConfigurationManager.AppSettings["pgSQLPassword"])), "pgSqlSlave");
+                PGSqlConnection dbConnection = new PGSqlConnection((Convert.ToString(ConfigurationManager.AppSettings["pgSQLPassword"])), "pgSqlSlave");
                 NpgsqlCommand command = new NpgsqlCommand("get_facdate");
                 command.Parameters.AddWithValue("rank", Rank);
                 DataTable dt = dbConnection.FetchDataTable(command);
@@ -497,7 +497,7 @@ namespace ZALDENIX.CALCULATION
                 DateTime dt = Convert.ToDateTime(FACDate);
                 // The date is passed as a yyyy-MM-dd string, so any time of day is dropped.
                 FACDate = (Convert.ToDateTime(FACDate)).ToString("yyyy-MM-dd");
-                PGSQL.PGSqlConnection dbConnection = new PGSQL.PGSqlConnection((Convert.ToString(ConfigurationManager.AppSettings["pgSQLPassword"])), "pgSqlSlave");
+                PGSqlConnection dbConnection = new PGSqlConnection((Convert.ToString(ConfigurationManager.AppSettings["pgSQLPassword"])), "pgSqlSlave");
                 NpgsqlCommand command = new NpgsqlCommand("sp_getfacdetails");
                 command.Parameters.AddWithValue("fac_date", FACDate);
                 command.Parameters.AddWithValue("tariffcode", tariffcode);

@@ -45,10 +45,9 @@ namespace ZALDENIX.CALCULATION
             {
                 tttUnits = objclsGetGOKSubsidy.Units + objclsGetGOKSubsidy.MCUnits;
 
-                // The subsidy applies for tariff 412. It also applies to tariffs other than 410
-                // unless the case is tariff 110 for client 100, not GJ-eligible, with 40 units or
-                // fewer per BM. Example: 70 units plus 10 MCUnits over a BM of 2 gives 40, which
-                // gets no subsidy.
+                // The subsidy applies for tariffs 410 and 412, and for tariff 110 of client 100,
+                // not GJ-eligible, with 40 units or fewer per BM. Example: 70 units plus 10
+                // MCUnits over a BM of 2 gives 40, which gets the subsidy.
                 if (!(((objclsGetGOKSubsidy.GJ_is_eligible == 1) || objclsGetGOKSubsidy.TariffCode != 110 || objclsGetGOKSubsidy.ClientCode != 100 || !((tttUnits / objclsGetGOKSubsidy.BM) <= 40)) && objclsGetGOKSubsidy.TariffCode != 410) || objclsGetGOKSubsidy.TariffCode == 412)
                 {
                     // Subsidy = EC + FAC + tariff difference − rebate. Example: 100 + 5 + 0 − 3 =

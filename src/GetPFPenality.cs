@@ -1,5 +1,5 @@
 using System;
-using PGSQL = ZALDENIX.PGSQL.DAL;
+using ZALDENIX.PGSQL.DAL;
 using Npgsql;
 using System.Data;
 using System.Configuration;
@@ -202,7 +202,7 @@ namespace ZALDENIX.CALCULATION
         {
             try
             {
-                PGSQL.PGSqlConnection dbConnection = new PGSQL.PGSqlConnection((Convert.ToString(ConfigurationManager.AppSettings["pgSQLPassword"])), "pgSqlSlave");
+                PGSqlConnection dbConnection = new PGSqlConnection((Convert.ToString(ConfigurationManager.AppSettings["pgSQLPassword"])), "pgSqlSlave");
                 NpgsqlCommand command = new NpgsqlCommand("billgeneration_get_bmd");
                 command.Parameters.AddWithValue("tariff_code", tariff_code);
                 command.Parameters.AddWithValue("reading_date", sReadingDate);

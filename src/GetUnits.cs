@@ -39,10 +39,10 @@ namespace ZALDENIX.CALCULATION
             {
                 if (objclsGetUnits.sCurMnthMeterStatus.Equals("5"))
                 {
-                    // Rollover bound here is 1 followed by one more zero than the rounded IR has
-                    // digits. An IR of 9950 gives 100000, so with an FR of 30 it is
-                    // 100000-9950+30=90080 before the meter constant. This differs from the export
-                    // rollover rule.
+                    // Rollover bound here is 1 followed by as many zeros as the rounded IR has
+                    // digits. An IR of 9950 gives 10000, so with an FR of 30 it is
+                    // 10000-9950+30=80 before the meter constant. The export rollover rule is the
+                    // same.
                     int length = Convert.ToString(Math.Round(objclsGetUnits.IR)).Length;
                     string tmpstr = "1";
 
