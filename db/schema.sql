@@ -40,3 +40,109 @@ LANGUAGE sql STABLE AS $$
     WHERE d.account_id = accountid
       AND d.td_month = date_trunc('month', billingmonth::date)::date;
 $$;
+
+-- Tariff revisions and account periods -------------------------------------------------------------
+
+-- The dates on which tariff rates were revised.
+CREATE TABLE tariff_revision (
+    tariff_date date PRIMARY KEY
+);
+
+-- The rank-th latest revision, 1 = newest.
+CREATE FUNCTION get_tariffdate(tariff_year integer)
+RETURNS TABLE (tariff_date date) LANGUAGE sql STABLE AS $$
+    SELECT r.tariff_date FROM tariff_revision r ORDER BY r.tariff_date DESC OFFSET tariff_year - 1 LIMIT 1;
+$$;
+
+-- The latest revision on or before the date.
+CREATE FUNCTION get_tariff_currentdate(currentdate text)
+RETURNS TABLE (tariff_date date) LANGUAGE sql STABLE AS $$
+    SELECT r.tariff_date FROM tariff_revision r WHERE r.tariff_date <= currentdate::date
+    ORDER BY r.tariff_date DESC LIMIT 1;
+$$;
+
+-- An account's history: each row is in force from eff_from until the next row's eff_from.
+-- mc_units: contracted (bulk supply) units a month, 0 when none.
+CREATE TABLE account_history (
+    account_id    text    NOT NULL,
+    eff_from      date    NOT NULL,
+    tariff        integer NOT NULL,
+    category      text    NOT NULL DEFAULT 'LT',
+    san_kw        numeric NOT NULL DEFAULT 0,
+    san_kva       numeric NOT NULL DEFAULT 0,
+    mc_units      numeric NOT NULL DEFAULT 0,
+    bplum_to_bplm integer NOT NULL DEFAULT 0,
+    PRIMARY KEY (account_id, eff_from)
+);
+
+-- A date on a month scale: months count whole, days as thirtieths, so that the months between
+-- two dates add up over any split.
+CREATE FUNCTION month_scale(d date) RETURNS numeric LANGUAGE sql IMMUTABLE AS $$
+    SELECT (extract(year FROM d) * 12 + extract(month FROM d))::numeric + (extract(day FROM d) - 1) / 30.0;
+$$;
+
+-- The periods of a bill (prev, reading]: split where the account's history changes and where a tariff
+-- revision takes effect. Each period ends on its last day (period_to) and starts the day after period_from.
+CREATE FUNCTION account_periods(accid text, reading_date date, prev_reading date)
+RETURNS TABLE (period_from date, period_to date, bm numeric, h account_history)
+LANGUAGE sql STABLE AS $$
+    WITH bounds AS (
+        SELECT DISTINCT b.d FROM (
+            SELECT prev_reading AS d
+            UNION SELECT reading_date
+            UNION SELECT r.tariff_date - 1 FROM tariff_revision r
+            UNION SELECT a.eff_from - 1 FROM account_history a WHERE a.account_id = accid
+        ) b WHERE b.d BETWEEN prev_reading AND reading_date
+    ), periods AS (
+        SELECT lag(b.d) OVER (ORDER BY b.d) AS p_from, b.d AS p_to FROM bounds b
+    )
+    SELECT p.p_from, p.p_to, month_scale(p.p_to) - month_scale(p.p_from), h
+    FROM periods p
+    CROSS JOIN LATERAL (
+        SELECT a FROM account_history a WHERE a.account_id = accid AND a.eff_from <= p.p_to
+        ORDER BY a.eff_from DESC LIMIT 1
+    ) x(h)
+    WHERE p.p_from IS NOT NULL
+    ORDER BY p.p_to;
+$$;
+
+-- One row per tariff period of the bill, oldest first.
+CREATE FUNCTION sp_get_bm_months_tariffchange(accid text, reading_date text, prev_reading text)
+RETURNS TABLE (tariff integer, category text, bm numeric, mcunits numeric, eff_to date, bplum_to_bplm integer)
+LANGUAGE sql STABLE AS $$
+    SELECT (p.h).tariff, (p.h).category, p.bm, (p.h).mc_units * p.bm, p.period_to, (p.h).bplum_to_bplm
+    FROM account_periods(accid, reading_date::date, prev_reading::date) p
+    ORDER BY p.period_to;
+$$;
+
+-- Slabs and rates --------------------------------------------------------------------------------
+
+-- Energy-charge slabs of a tariff, from the revision tariff_date on. ectype 2: all units at the rate of
+-- the band that holds them, else telescopic. um_type 1: a fixed charge per connection.
+-- loadtype: 1 kWh, 2 HP, else kVA.
+CREATE TABLE ec_slab (
+    tariff_code integer NOT NULL,
+    tariff_date date    NOT NULL,
+    sequence    integer NOT NULL,
+    ectype      integer NOT NULL DEFAULT 1,
+    fromunits   numeric NOT NULL,
+    tounits     numeric NOT NULL,
+    rate        numeric NOT NULL,
+    minimumamnt numeric,
+    um_type     integer NOT NULL DEFAULT 0,
+    loadtype    integer NOT NULL DEFAULT 1,
+    PRIMARY KEY (tariff_code, tariff_date, sequence)
+);
+
+-- The slabs of the tariff in force at tariffdate, in sequence.
+CREATE FUNCTION billgeneration_get_ec_details(tariffcode integer, tariffdate text, units text)
+RETURNS TABLE (ectype integer, fromunits numeric, tounits numeric, rate numeric, sequence integer,
+               minimumamnt numeric, um_type integer, loadtype integer, code integer)
+LANGUAGE sql STABLE AS $$
+    SELECT s.ectype, s.fromunits, s.tounits, s.rate, s.sequence, s.minimumamnt, s.um_type, s.loadtype, s.tariff_code
+    FROM ec_slab s
+    WHERE s.tariff_code = tariffcode
+      AND s.tariff_date = (SELECT max(x.tariff_date) FROM ec_slab x
+                           WHERE x.tariff_code = tariffcode AND x.tariff_date <= tariffdate::date)
+    ORDER BY s.sequence;
+$$;

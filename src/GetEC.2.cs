@@ -126,9 +126,9 @@ namespace ZALDENIX.CALCULATION
                         // falling under revision rank TariffRank, starting from the most recent.
                         bool Continue = true;
 
-                        // Total_Usage_Units is never read; every pass prices the full Units
-                        // through GetECChargesTax.
+                        // Every pass prices the units per month, Total_Usage_Units.
                         double Total_Usage_Units = objclsGetECTax.Units / BMBillMonths;
+                        double dTotalEC = 0;
 
                         while (Continue)
                         {
@@ -150,6 +150,8 @@ namespace ZALDENIX.CALCULATION
                                 BillMonths = BMBillMonths;
                             }
 
+                            objclsGetECTax.Units = Total_Usage_Units;
+                            objclsGetECTax.EC = 0;
                             objGetECTax.objclsGetECTax = objclsGetECTax;
                             objGetECTax = GetECChargesTax(objGetECTax);
                             double calEC = objclsGetECTax.EC;
@@ -157,10 +159,9 @@ namespace ZALDENIX.CALCULATION
                             calEC = calEC * BillMonths;
                             objGetECTax = UpdateECSlab(BillMonths, TariffRank, objGetECTax);
 
-                            // GetECChargesTax adds onto EC instead of resetting it, so this sum
-                            // also carries the earlier revisions' EC into the unscaled slab
-                            // result.
-                            objclsGetECTax.EC = objclsGetECTax.EC + calEC;
+                            // GetECChargesTax adds onto EC, so EC is cleared before each pass and
+                            // this pass's charge times its months is added to the total.
+                            dTotalEC = dTotalEC + calEC;
 
                             // The loop ends once the remaining bill months fit inside this
                             // revision. It never ends if iMonthwiseBillDays is zero, since nothing
@@ -175,6 +176,7 @@ namespace ZALDENIX.CALCULATION
                                 Continue = false;
                             }
                         }
+                        objclsGetECTax.EC = dTotalEC;
                     }
                     if (objclsGetECTax.NoofConn > 1)
                     {

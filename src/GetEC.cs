@@ -45,6 +45,8 @@ namespace ZALDENIX.CALCULATION
                 {
                     string MeterStatus = item.sCurMnthMeterStatus;
                     double Units1 = item.Units;
+                    // The meter's units before any adjustment are its cap for GJ-eligible consumers.
+                    GjUnitsElgibility = Units1;
                     // Meter statuses 2, 7, 35 and 37 are billed on average. Tariff 114 is always
                     // treated as regular consumption.
                     if ((MeterStatus.Equals("2") || MeterStatus.Equals("7") || MeterStatus.Equals("35") || MeterStatus.Equals("37")) && objclsGetEC.TariffCode != 114)

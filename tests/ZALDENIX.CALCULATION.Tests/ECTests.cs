@@ -1,0 +1,159 @@
+using System.Linq;
+using Xunit;
+
+namespace ZALDENIX.CALCULATION.Tests
+{
+    public class ECTests
+    {
+        public ECTests()
+        {
+            Db.Revisions();
+            // 501: telescopic, minimum 50 a month; 502: telescopic, revised in 2026; 503: flat bands
+            foreach (int tariff in new[] { 501, 502, 503 })
+            {
+                Db.Clear("ec_slab", tariff);
+            }
+            Db.Exec(@"INSERT INTO ec_slab (tariff_code, tariff_date, sequence, ectype, fromunits, tounits, rate, minimumamnt) VALUES
+                (501, '2025-04-01', 1, 1, 0, 100, 3, 50), (501, '2025-04-01', 2, 1, 101, 200, 5, NULL), (501, '2025-04-01', 3, 1, 201, 99999, 7, NULL),
+                (502, '2025-04-01', 1, 1, 0, 100, 3, NULL), (502, '2025-04-01', 2, 1, 101, 99999, 5, NULL),
+                (502, '2026-04-01', 1, 1, 0, 100, 4, NULL), (502, '2026-04-01', 2, 1, 101, 99999, 6, NULL),
+                (503, '2025-04-01', 1, 2, 0, 50, 2, NULL), (503, '2025-04-01', 2, 2, 51, 200, 4, NULL), (503, '2025-04-01', 3, 2, 201, 99999, 6, NULL)");
+        }
+
+        private static GetEC EC(clsGetEC holder)
+        {
+            GetEC g = new GetEC { objclsGetEC = holder };
+            return g.CalculateEC(g);
+        }
+
+        private static clsGetEC Bill(string account, double units, string prev, string reading, double bm)
+        {
+            return new clsGetEC { AccountId = account, Units = units, BM = bm, sCurMnthMeterStatus = "3", ClientCode = 100, TariffCategory = "LT", PreveiousReadingDate = prev, sReadingDate = reading };
+        }
+
+        // J3
+        [Fact]
+        public void TwoMonthBillOnTelescopicSlabs()
+        {
+            Db.Account("EC-1", 501);
+            GetEC g = EC(Bill("EC-1", 300, "2026-05-01", "2026-07-01", 2));
+            // 150 a month: 100 x 3 + 50 x 5 = 550, x 2 months
+            Assert.Equal(1100, g.objclsGetEC.EC, 6);
+            Assert.Equal(new[] { 200.0, 100.0 }, g.lstECSlabDetailsTemp.Select(l => l.ECUnitsSlab));
+            Assert.Equal(new[] { 600.0, 500.0 }, g.lstECSlabDetailsTemp.Select(l => l.ECSlabAmount));
+            Assert.Equal(new[] { 3.0, 5.0 }, g.lstECSlabDetailsTemp.Select(l => l.ECRateSlab));
+            Assert.All(g.lstECSlabDetailsTemp, l => Assert.Equal("KWH", l.ECUnitofMeasure));
+        }
+
+        [Fact]
+        public void BillCrossingARevisionPricesEachPeriodOnItsOwnSlabs()
+        {
+            Db.Account("EC-2", 502);
+            // March under the 2025 slabs, April under the 2026 slabs, 150 units each
+            GetEC g = EC(Bill("EC-2", 300, "2026-03-01", "2026-05-01", 2));
+            Assert.Equal(100 * 3 + 50 * 5 + 100 * 4 + 50 * 6, g.objclsGetEC.EC, 6);
+            Assert.Equal(new[] { 3.0, 5.0, 4.0, 6.0 }, g.lstECSlabDetailsTemp.Select(l => l.ECRateSlab));
+        }
+
+        [Fact]
+        public void BillCrossingATariffChangePricesEachTariff()
+        {
+            Db.Account("EC-3", 501);
+            Db.History("EC-3", "2026-06-01", 503);
+            // May on 501 (150: 550), June on 503 (150 in the 51-200 band: 600)
+            GetEC g = EC(Bill("EC-3", 300, "2026-05-01", "2026-07-01", 2));
+            Assert.Equal(1150, g.objclsGetEC.EC, 6);
+        }
+
+        [Fact]
+        public void FlatBandChargesAllUnitsAtTheBandRate()
+        {
+            Db.Account("EC-4", 503);
+            // 150 a month falls in 51-200: 150 x 4 x 2 months
+            Assert.Equal(1200, EC(Bill("EC-4", 300, "2026-05-01", "2026-07-01", 2)).objclsGetEC.EC, 6);
+            // HT pays the band's full 200 units: 200 x 4 x 2
+            clsGetEC ht = Bill("EC-4", 300, "2026-05-01", "2026-07-01", 2);
+            ht.TariffCategory = "HT";
+            Assert.Equal(1600, EC(ht).objclsGetEC.EC, 6);
+        }
+
+        [Fact]
+        public void ZeroUnitsPayTheMinimum()
+        {
+            Db.Account("EC-5", 501);
+            // minimum 50 a month, 2 months
+            GetEC g = EC(Bill("EC-5", 0, "2026-05-01", "2026-07-01", 2));
+            Assert.Equal(100, g.objclsGetEC.EC, 6);
+            Assert.Equal(0, g.objclsGetEC.Units, 6);
+        }
+
+        [Fact]
+        public void ConnectionsSplitTheUnitsAndMultiplyTheCharge()
+        {
+            Db.Account("EC-6", 501);
+            clsGetEC bill = Bill("EC-6", 600, "2026-05-01", "2026-07-01", 2);
+            bill.NoofConn = 2;
+            // 300 units per connection: 150 a month = 550 x 2 months = 1100, x 2 connections
+            GetEC g = EC(bill);
+            Assert.Equal(2200, g.objclsGetEC.EC, 6);
+            Assert.Equal("Total EC = 1100 x 2", g.objclsGetEC.BulksupplyDetails);
+        }
+
+        [Fact]
+        public void AverageStatusBillsAverageTimesMonths()
+        {
+            Db.Account("EC-7", 501);
+            clsGetEC bill = Bill("EC-7", 999, "2026-05-01", "2026-07-01", 2);
+            bill.sCurMnthMeterStatus = "2";
+            bill.AverageUnits = 150;
+            Assert.Equal(1100, EC(bill).objclsGetEC.EC, 6);
+        }
+
+        // J4
+        [Fact]
+        public void TwoMeterAccountIsPricedOnBothMeters()
+        {
+            Db.Account("EC-8", 501);
+            clsGetEC bill = Bill("EC-8", 0, "2026-05-01", "2026-06-01", 1);
+            bill.TwoMeterFlag = 1;
+            bill.lstMeterDetails.Add(new clsGetEC { sCurMnthMeterStatus = "3", Units = 100 });
+            bill.lstMeterDetails.Add(new clsGetEC { sCurMnthMeterStatus = "2", Units = 999, AverageUnits = 50 });
+            // 100 read + 50 average = 150: 100 x 3 + 50 x 5
+            Assert.Equal(550, EC(bill).objclsGetEC.EC, 6);
+        }
+
+        [Fact]
+        public void GjEligibleTwoMeterAccountIsPricedOnItsMetersUnits()
+        {
+            Db.Account("EC-9", 503);
+            clsGetEC bill = Bill("EC-9", 0, "2026-05-01", "2026-06-01", 1);
+            bill.TwoMeterFlag = 1;
+            bill.GJ_is_eligible = 1;
+            bill.lstMeterDetails.Add(new clsGetEC { sCurMnthMeterStatus = "3", Units = 20 });
+            bill.lstMeterDetails.Add(new clsGetEC { sCurMnthMeterStatus = "3", Units = 10 });
+            // GJ units (0) pick the first band; the meters' 30 units are charged at its rate 2
+            Assert.Equal(60, EC(bill).objclsGetEC.EC, 6);
+        }
+
+        private static double ECTax(double units, double bm, string reading)
+        {
+            GetECTax g = new GetECTax { objclsGetECTax = new clsGetECTax { TariffCode = 502, Units = units, BM = bm, sCurMnthMeterStatus = "3", ClientCode = 100, Daydiff = 1, sReadingDate = reading } };
+            return g.CalculateECTax(g).objclsGetECTax.EC;
+        }
+
+        // J5
+        [Fact]
+        public void TaxBaseInsideOneRevision()
+        {
+            // 3 months since the 2026 revision cover the 2-month bill: 150 a month, 100 x 4 + 50 x 6, x 2
+            Assert.Equal(1400, ECTax(300, 2, "2026-07-01"), 6);
+        }
+
+        [Fact]
+        public void TaxBaseCrossingARevisionPricesEachPartPerMonth()
+        {
+            // 2 months under the 2026 slabs (100 x 4), 1 under the 2025 slabs (100 x 3)
+            Assert.Equal(2 * 400 + 300, ECTax(300, 3, "2026-06-01"), 6);
+        }
+    }
+}
