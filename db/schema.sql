@@ -146,3 +146,127 @@ LANGUAGE sql STABLE AS $$
                            WHERE x.tariff_code = tariffcode AND x.tariff_date <= tariffdate::date)
     ORDER BY s.sequence;
 $$;
+
+-- Fixed charge, load periods and excess demand ----------------------------------------------------
+
+-- One row per load/tariff period of the bill, oldest first.
+CREATE FUNCTION sp_get_bm_months_load_tariff_change(accid text, reading_date text, prev_reading text)
+RETURNS TABLE (tariff_code integer, category text, san_kw numeric, san_kva numeric, bm numeric,
+               no_of_days integer, days_in_month integer, months integer, eff_to date)
+LANGUAGE sql STABLE AS $$
+    SELECT (p.h).tariff, (p.h).category, (p.h).san_kw, (p.h).san_kva, p.bm,
+           p.period_to - p.period_from,
+           extract(day FROM date_trunc('month', p.period_to) + interval '1 month - 1 day')::integer,
+           floor(p.bm)::integer, p.period_to
+    FROM account_periods(accid, reading_date::date, prev_reading::date) p
+    ORDER BY p.period_to;
+$$;
+
+-- A temporary connection: in force from conn_from to conn_to, both inclusive.
+CREATE TABLE temp_connection (
+    account_id text    NOT NULL,
+    conn_from  date    NOT NULL,
+    conn_to    date    NOT NULL,
+    tariff     integer NOT NULL,
+    category   text    NOT NULL DEFAULT 'LT',
+    san_kw     numeric NOT NULL DEFAULT 0,
+    san_kva    numeric NOT NULL DEFAULT 0,
+    PRIMARY KEY (account_id, conn_from)
+);
+
+-- The temporary connection's periods inside the bill (prev_reading, reading_date], oldest first.
+CREATE FUNCTION sp_get_bm_months_temp_conn(accid text, reading_date text, prev_reading text)
+RETURNS TABLE (tariff_code integer, category text, san_kw numeric, san_kva numeric, bm numeric,
+               no_of_days integer, days_in_month integer, months integer, eff_to date)
+LANGUAGE sql STABLE AS $$
+    SELECT t.tariff, t.category, t.san_kw, t.san_kva, month_scale(p.p_to) - month_scale(p.p_from),
+           p.p_to - p.p_from,
+           extract(day FROM date_trunc('month', p.p_to) + interval '1 month - 1 day')::integer,
+           floor(month_scale(p.p_to) - month_scale(p.p_from))::integer, p.p_to
+    FROM temp_connection t
+    CROSS JOIN LATERAL (SELECT greatest(t.conn_from - 1, prev_reading::date) AS p_from,
+                               least(t.conn_to, reading_date::date) AS p_to) p
+    WHERE t.account_id = accid AND p.p_to > p.p_from
+    ORDER BY p.p_to;
+$$;
+
+-- Fixed-charge slabs of a tariff from the revision tariff_date on. toload 0: open top.
+-- loadtype 1 kW, 2 HP, 3 kVA, 4 kW priced by HP band; fc_type 2: whole HP at its band's rate.
+CREATE TABLE fc_slab (
+    tariff_code integer NOT NULL,
+    tariff_date date    NOT NULL,
+    sequence    integer NOT NULL,
+    fromload    numeric NOT NULL,
+    toload      numeric NOT NULL DEFAULT 0,
+    rate        numeric NOT NULL,
+    minimumamnt numeric,
+    loadtype    integer NOT NULL DEFAULT 1,
+    fc_type     integer NOT NULL DEFAULT 1,
+    PRIMARY KEY (tariff_code, tariff_date, sequence)
+);
+
+-- The fixed-charge slabs of the tariff in force at tariffdate, in sequence.
+CREATE FUNCTION billgeneration_get_fc_details(tariffcode integer, tariffdate text)
+RETURNS TABLE (sequence integer, fromload numeric, toload numeric, rate numeric, minimumamnt numeric,
+               loadtype integer, fc_type integer)
+LANGUAGE sql STABLE AS $$
+    SELECT s.sequence, s.fromload, s.toload, s.rate, s.minimumamnt, s.loadtype, s.fc_type
+    FROM fc_slab s
+    WHERE s.tariff_code = tariffcode
+      AND s.tariff_date = (SELECT max(x.tariff_date) FROM fc_slab x
+                           WHERE x.tariff_code = tariffcode AND x.tariff_date <= tariffdate::date)
+    ORDER BY s.sequence;
+$$;
+
+-- A tariff's excess-demand rule from eff_from on: bmd, the months multiplier; loadtype 1 demand
+-- against kW, 3 against kVA.
+CREATE TABLE tariff_bmd (
+    tariff_code integer NOT NULL,
+    eff_from    date    NOT NULL,
+    bmd         integer NOT NULL,
+    loadtype    integer NOT NULL,
+    PRIMARY KEY (tariff_code, eff_from)
+);
+
+CREATE FUNCTION billgeneration_get_bmd(tariff_code integer, reading_date text)
+RETURNS TABLE (bmd integer, loadtype integer) LANGUAGE sql STABLE AS $$
+    SELECT b.bmd, b.loadtype FROM tariff_bmd b
+    WHERE b.tariff_code = billgeneration_get_bmd.tariff_code AND b.eff_from <= reading_date::date
+    ORDER BY b.eff_from DESC LIMIT 1;
+$$;
+
+-- Street-lamp rates by lamp type and wattage, from eff_from on.
+CREATE TABLE lamp_rate (
+    lamp_type integer NOT NULL,
+    watt      numeric NOT NULL,
+    eff_from  date    NOT NULL,
+    rate      numeric NOT NULL,
+    PRIMARY KEY (lamp_type, watt, eff_from)
+);
+
+-- Each wattage's rate of the lamp type in force on billdate.
+CREATE FUNCTION billgeneration_get_lamp_rates(lamp_type integer, billdate text)
+RETURNS TABLE (watt numeric, rate numeric) LANGUAGE sql STABLE AS $$
+    SELECT DISTINCT ON (l.watt) l.watt, l.rate FROM lamp_rate l
+    WHERE l.lamp_type = billgeneration_get_lamp_rates.lamp_type AND l.eff_from <= billdate::date
+    ORDER BY l.watt, l.eff_from DESC;
+$$;
+
+-- Cable-TV rates a month: per pole, per line amplifier, per pass amplifier, from eff_from on.
+CREATE TABLE cabletv_rate (
+    eff_from      date PRIMARY KEY,
+    pole_rate     numeric NOT NULL,
+    line_amp_rate numeric NOT NULL,
+    pass_amp_rate numeric NOT NULL
+);
+
+-- The amount for the poles and amplifiers at the rates in force on reading_date.
+CREATE FUNCTION billgeneration_fetch_cabletv_amount(no_of_poles integer, no_of_line_amp integer,
+                                                    no_of_pass_amp integer, reading_date text)
+RETURNS TABLE (amount numeric, pole_rate numeric, line_amp_rate numeric, pass_amp_rate numeric)
+LANGUAGE sql STABLE AS $$
+    SELECT no_of_poles * c.pole_rate + no_of_line_amp * c.line_amp_rate + no_of_pass_amp * c.pass_amp_rate,
+           c.pole_rate, c.line_amp_rate, c.pass_amp_rate
+    FROM cabletv_rate c WHERE c.eff_from <= reading_date::date
+    ORDER BY c.eff_from DESC LIMIT 1;
+$$;
