@@ -270,3 +270,32 @@ LANGUAGE sql STABLE AS $$
     FROM cabletv_rate c WHERE c.eff_from <= reading_date::date
     ORDER BY c.eff_from DESC LIMIT 1;
 $$;
+
+-- Electricity duty -------------------------------------------------------------------------------
+
+-- Duty slabs of a tariff from the revision tariff_date on; edtype as ectype.
+CREATE TABLE ed_slab (
+    tariff_code integer NOT NULL,
+    tariff_date date    NOT NULL,
+    sequence    integer NOT NULL,
+    edtype      integer NOT NULL DEFAULT 1,
+    fromunits   numeric NOT NULL,
+    tounits     numeric NOT NULL,
+    rate        numeric NOT NULL,
+    minimumamnt numeric,
+    loadtype    integer NOT NULL DEFAULT 1,
+    PRIMARY KEY (tariff_code, tariff_date, sequence)
+);
+
+-- The duty slabs of the tariff in force at tariffdate, in sequence.
+CREATE FUNCTION billgeneration_get_electricity_duty_details(tariffcode integer, tariffdate text, units text)
+RETURNS TABLE (edtype integer, fromunits numeric, tounits numeric, rate numeric, sequence integer,
+               minimumamnt numeric, loadtype integer)
+LANGUAGE sql STABLE AS $$
+    SELECT s.edtype, s.fromunits, s.tounits, s.rate, s.sequence, s.minimumamnt, s.loadtype
+    FROM ed_slab s
+    WHERE s.tariff_code = tariffcode
+      AND s.tariff_date = (SELECT max(x.tariff_date) FROM ed_slab x
+                           WHERE x.tariff_code = tariffcode AND x.tariff_date <= tariffdate::date)
+    ORDER BY s.sequence;
+$$;
