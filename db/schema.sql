@@ -299,3 +299,70 @@ LANGUAGE sql STABLE AS $$
                            WHERE x.tariff_code = tariffcode AND x.tariff_date <= tariffdate::date)
     ORDER BY s.sequence;
 $$;
+
+-- Fuel adjustment charge -------------------------------------------------------------------------
+
+-- The start dates of the FAC periods.
+CREATE TABLE fac_period (
+    fac_from_date date PRIMARY KEY
+);
+
+-- The FAC rate per unit of a tariff in a FAC period.
+CREATE TABLE fac_rate (
+    fac_from_date date    NOT NULL REFERENCES fac_period,
+    tariff_code   integer NOT NULL,
+    rate          numeric NOT NULL,
+    PRIMARY KEY (fac_from_date, tariff_code)
+);
+
+-- The start of FAC period number rank, 0 = newest; no row past the oldest.
+CREATE FUNCTION get_facdate(rank integer)
+RETURNS TABLE (fac_from_date date) LANGUAGE sql STABLE AS $$
+    SELECT p.fac_from_date FROM fac_period p ORDER BY p.fac_from_date DESC OFFSET rank LIMIT 1;
+$$;
+
+-- The FAC rate per unit of the tariff in the period that starts at fac_date (0 when none is set).
+CREATE FUNCTION sp_getfacdetails(fac_date text, tariffcode integer, sreadingdate text)
+RETURNS TABLE (fac_amount numeric) LANGUAGE sql STABLE AS $$
+    SELECT coalesce((SELECT r.rate FROM fac_rate r
+                     WHERE r.fac_from_date = fac_date::date AND r.tariff_code = tariffcode), 0);
+$$;
+
+-- The FAC rate of the tariff in force on a date (0 when none).
+CREATE FUNCTION fac_rate_on(tariffcode integer, d date) RETURNS numeric LANGUAGE sql STABLE AS $$
+    SELECT coalesce((SELECT r.rate FROM fac_rate r WHERE r.tariff_code = tariffcode AND r.fac_from_date <= d
+                     ORDER BY r.fac_from_date DESC LIMIT 1), 0);
+$$;
+
+-- An account's recorded consumption: the units read on each reading date.
+CREATE TABLE account_consumption (
+    account_id   text    NOT NULL,
+    reading_date date    NOT NULL,
+    units        numeric NOT NULL,
+    PRIMARY KEY (account_id, reading_date)
+);
+
+-- FAC on the account's consumption read in (prevreadingdate, readingdate], each reading at the rate
+-- in force on its date; fac_rate is the rate in force on readingdate, ec_amount the units.
+CREATE FUNCTION sp_get_lasttwomonthfacamount(readingdate text, prevreadingdate text, tariffcode integer,
+    accountid text, OUT facamount text, OUT fac_rate text, OUT ec_amount text)
+LANGUAGE sql STABLE AS $$
+    SELECT coalesce(sum(c.units * fac_rate_on(tariffcode, c.reading_date)), 0)::text,
+           fac_rate_on(tariffcode, readingdate::date)::text,
+           coalesce(sum(c.units), 0)::text
+    FROM account_consumption c
+    WHERE c.account_id = accountid
+      AND c.reading_date > prevreadingdate::date AND c.reading_date <= readingdate::date;
+$$;
+
+-- FAC on the account's consumption read from facdate to readingdate, at the rate of the FAC period
+-- that starts at facdate.
+CREATE FUNCTION sp_getlasttwomonthfacamount(facdate text, readingdate text, tariffcode integer,
+    accountid text, OUT facamount text, OUT fac_rate text, OUT ec_amount text)
+LANGUAGE sql STABLE AS $$
+    SELECT (coalesce(sum(c.units), 0) * f.rate)::text, f.rate::text, coalesce(sum(c.units), 0)::text
+    FROM sp_getfacdetails(facdate, tariffcode, readingdate) f(rate)
+    LEFT JOIN account_consumption c
+      ON c.account_id = accountid AND c.reading_date >= facdate::date AND c.reading_date <= readingdate::date
+    GROUP BY f.rate;
+$$;

@@ -116,9 +116,13 @@ namespace ZALDENIX.CALCULATION
                     objclsGetFACMEPDCL.sbFac_BillingDetails.Append(Details.Trim());
                 }
 
+                // Rounds the summed FAC amount to 2 decimals, half away from zero, e.g. 12.345
+                // becomes 12.35.
+                objclsGetFACMEPDCL.FAC = Math.Round(sumfacamount * 100d, 0, MidpointRounding.AwayFromZero) / 100d;
+                objclsGetFACMEPDCL.FAC = Convert.ToDouble(objclsGetFACMEPDCL.FAC.ToString("0##.##"));
+
                 #region Two Connection FAC
-                // Whatever this block puts into FAC is replaced a few lines below by the rounded
-                // summed amount; only FACDetails keeps its effect.
+                // The account's FAC, computed above, is multiplied by the number of connections.
                 if (objclsGetFACMEPDCL.NoofConn > 1)
                 {
                     double TotalFAC = 0;
@@ -129,11 +133,6 @@ namespace ZALDENIX.CALCULATION
                     objclsGetFACMEPDCL.FAC = TotalFAC;
                 }
                 #endregion
-
-                // Rounds the summed FAC amount to 2 decimals, half away from zero, e.g. 12.345
-                // becomes 12.35.
-                objclsGetFACMEPDCL.FAC = Math.Round(sumfacamount * 100d, 0, MidpointRounding.AwayFromZero) / 100d;
-                objclsGetFACMEPDCL.FAC = Convert.ToDouble(objclsGetFACMEPDCL.FAC.ToString("0##.##"));
                 objGetFAC.objclsGetFACMEPDCL = objclsGetFACMEPDCL;
                 return objGetFAC;
             }
