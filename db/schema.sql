@@ -366,3 +366,34 @@ LANGUAGE sql STABLE AS $$
       ON c.account_id = accountid AND c.reading_date >= facdate::date AND c.reading_date <= readingdate::date
     GROUP BY f.rate;
 $$;
+
+-- Demand penalties -------------------------------------------------------------------------------
+
+-- A tariff's LT excess-demand penalty rate a month: per kW, or per HP where per_hp.
+CREATE TABLE bmd_penalty_rate (
+    tariff_code integer PRIMARY KEY,
+    rate        numeric NOT NULL,
+    per_hp      boolean NOT NULL DEFAULT false
+);
+
+-- The monthly penalty for the excess over the sanctioned load (0 for a tariff with no rate).
+CREATE FUNCTION billgeneration_fetch_bmd_charges(tariff_code integer, excess_load_kw numeric,
+    excess_load_hp numeric, san_load_kw numeric, san_load_hp numeric)
+RETURNS numeric LANGUAGE sql STABLE AS $$
+    SELECT coalesce((SELECT CASE WHEN r.per_hp THEN excess_load_hp ELSE excess_load_kw END * r.rate
+                     FROM bmd_penalty_rate r WHERE r.tariff_code = billgeneration_fetch_bmd_charges.tariff_code), 0);
+$$;
+
+-- A tariff's HT demand charge per kVA a month.
+CREATE TABLE ht_demand_rate (
+    tariff_code integer PRIMARY KEY,
+    rate        numeric NOT NULL
+);
+
+-- The monthly demand charge on the demand billed (excess_load_hp: the demand as the caller rounds it).
+CREATE FUNCTION billgeneration_fetch_ht_bmd_charges(tariff_code integer, excess_load_kva numeric,
+    excess_load_hp numeric)
+RETURNS numeric LANGUAGE sql STABLE AS $$
+    SELECT coalesce((SELECT excess_load_hp * r.rate FROM ht_demand_rate r
+                     WHERE r.tariff_code = billgeneration_fetch_ht_bmd_charges.tariff_code), 0);
+$$;
