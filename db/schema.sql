@@ -397,3 +397,143 @@ RETURNS numeric LANGUAGE sql STABLE AS $$
     SELECT coalesce((SELECT excess_load_hp * r.rate FROM ht_demand_rate r
                      WHERE r.tariff_code = billgeneration_fetch_ht_bmd_charges.tariff_code), 0);
 $$;
+
+-- Rebates, time of day, rents and surcharges -----------------------------------------------------
+
+CREATE TABLE rebate (
+    rebate_code integer PRIMARY KEY,
+    rebate_name text    NOT NULL,
+    rebate_rate numeric NOT NULL
+);
+
+CREATE FUNCTION get_rebate_rate(rebate_code integer)
+RETURNS TABLE (t_rebate_rate numeric, t_rebate_name text) LANGUAGE sql STABLE AS $$
+    SELECT r.rebate_rate, r.rebate_name FROM rebate r WHERE r.rebate_code = get_rebate_rate.rebate_code;
+$$;
+
+-- The free-light slabs: units a month and their rates (one row).
+CREATE TABLE free_light_slab (
+    fl_slab1 integer NOT NULL,
+    fl_rate1 numeric NOT NULL,
+    fl_slab2 integer NOT NULL,
+    fl_rate2 numeric NOT NULL
+);
+
+CREATE FUNCTION sp_freelightslab()
+RETURNS TABLE (fl_slab1 integer, fl_rate1 numeric, fl_slab2 integer, fl_rate2 numeric) LANGUAGE sql STABLE AS $$
+    SELECT f.fl_slab1, f.fl_rate1, f.fl_slab2, f.fl_rate2 FROM free_light_slab f LIMIT 1;
+$$;
+
+-- A tariff's rural rebate per unit, from eff_from on.
+CREATE TABLE rural_rebate_rate (
+    tariff_code integer NOT NULL,
+    eff_from    date    NOT NULL,
+    rate        numeric NOT NULL,
+    PRIMARY KEY (tariff_code, eff_from)
+);
+
+-- The rebate of one connection: the units at the rate in force on the present reading date.
+CREATE FUNCTION billgeneration_fetch_rural_rebate(tariff_code integer, bm numeric, units numeric,
+    prev_readingdate text, pres_readingdate text)
+RETURNS TABLE (rebate numeric, rebate_rate numeric) LANGUAGE sql STABLE AS $$
+    SELECT round(units * r.rate, 2), r.rate FROM rural_rebate_rate r
+    WHERE r.tariff_code = billgeneration_fetch_rural_rebate.tariff_code AND r.eff_from <= pres_readingdate::date
+    ORDER BY r.eff_from DESC LIMIT 1;
+$$;
+
+-- Time-of-day rates of a tariff; tariff_code 0 is the common set.
+CREATE TABLE tod_rate (
+    tariff_code   integer PRIMARY KEY,
+    tod_mrng_peak numeric NOT NULL,
+    tod_normal    numeric NOT NULL,
+    tod_off_peak  numeric NOT NULL,
+    tod_on_peak   numeric NOT NULL
+);
+
+CREATE FUNCTION sp_gettodcharges(tariff_code integer)
+RETURNS TABLE (tod_mrng_peak numeric, tod_normal numeric, tod_off_peak numeric, tod_on_peak numeric)
+LANGUAGE sql STABLE AS $$
+    SELECT t.tod_mrng_peak, t.tod_normal, t.tod_off_peak, t.tod_on_peak FROM tod_rate t
+    WHERE t.tariff_code = sp_gettodcharges.tariff_code;
+$$;
+
+-- Transformer maintenance rates per kW/kVA a month by supply voltage, type and capacity band.
+CREATE TABLE tmc_rate (
+    supplyvoltage_id integer NOT NULL,
+    type             integer NOT NULL,
+    capacity_from    numeric NOT NULL,
+    capacity_to      numeric NOT NULL,
+    eff_from         date    NOT NULL,
+    rate             numeric NOT NULL,
+    PRIMARY KEY (supplyvoltage_id, type, capacity_from, eff_from)
+);
+
+CREATE FUNCTION billgeneration_fetch_tmc_amount(capacity numeric, supplyvoltage_id integer, type integer,
+    reading_date text, bm numeric, contract_demand_kva numeric)
+RETURNS TABLE (tmc_amt numeric) LANGUAGE sql STABLE AS $$
+    SELECT round(t.rate * contract_demand_kva * bm, 2) FROM tmc_rate t
+    WHERE t.supplyvoltage_id = billgeneration_fetch_tmc_amount.supplyvoltage_id
+      AND t.type = billgeneration_fetch_tmc_amount.type
+      AND capacity BETWEEN t.capacity_from AND t.capacity_to
+      AND t.eff_from <= reading_date::date
+    ORDER BY t.eff_from DESC LIMIT 1;
+$$;
+
+-- The monthly rent of a CT/PT set from eff_from on.
+CREATE TABLE ctpt_rent (
+    ctpt_id  integer NOT NULL,
+    eff_from date    NOT NULL,
+    rate     numeric NOT NULL,
+    PRIMARY KEY (ctpt_id, eff_from)
+);
+
+CREATE FUNCTION billgeneration_fetch_ctpt_amount(ctpt_id integer, reading_date text)
+RETURNS TABLE (ctpt_rate numeric) LANGUAGE sql STABLE AS $$
+    SELECT c.rate FROM ctpt_rent c
+    WHERE c.ctpt_id = billgeneration_fetch_ctpt_amount.ctpt_id AND c.eff_from <= reading_date::date
+    ORDER BY c.eff_from DESC LIMIT 1;
+$$;
+
+-- Cross-subsidy surcharge rate by tariff and voltage class (the callers' rebate_id).
+CREATE TABLE cross_subsidy_rate (
+    tariff_code   integer NOT NULL,
+    voltage_class integer NOT NULL,
+    rate          numeric NOT NULL,
+    PRIMARY KEY (tariff_code, voltage_class)
+);
+
+CREATE FUNCTION get_cross_subsidy(tariff_code integer, rebate_id integer)
+RETURNS numeric LANGUAGE sql STABLE AS $$
+    SELECT c.rate FROM cross_subsidy_rate c
+    WHERE c.tariff_code = get_cross_subsidy.tariff_code AND c.voltage_class = rebate_id;
+$$;
+
+-- Wheeling, non-captive regenerator and open-access procurement rates of a tariff.
+CREATE TABLE other_surcharge_rate (
+    tariff_code            integer PRIMARY KEY,
+    wheeling_energy_tax    numeric NOT NULL,
+    noncaptive_regenerator numeric NOT NULL,
+    open_access_proc       numeric NOT NULL
+);
+
+CREATE FUNCTION get_other_surcharges(tariff_code integer)
+RETURNS TABLE (t_htoc_wheeling_energy_tax numeric, t_htoc_proc_noncaptive_regenerator numeric,
+               t_htoc_proc_open_access_proc numeric)
+LANGUAGE sql STABLE AS $$
+    SELECT o.wheeling_energy_tax, o.noncaptive_regenerator, o.open_access_proc FROM other_surcharge_rate o
+    WHERE o.tariff_code = get_other_surcharges.tariff_code;
+$$;
+
+-- Solar roof-top purchase agreements: the rate a unit from eff_from on.
+CREATE TABLE srftp_agreement (
+    account_id text    NOT NULL,
+    eff_from   date    NOT NULL,
+    rate       numeric NOT NULL,
+    PRIMARY KEY (account_id, eff_from)
+);
+
+CREATE FUNCTION proc_get_srftp_rate(accountid text, readingdate text)
+RETURNS numeric LANGUAGE sql STABLE AS $$
+    SELECT s.rate FROM srftp_agreement s WHERE s.account_id = accountid AND s.eff_from <= readingdate::date
+    ORDER BY s.eff_from DESC LIMIT 1;
+$$;
