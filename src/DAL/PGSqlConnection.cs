@@ -16,7 +16,7 @@ namespace ZALDENIX.PGSQL.DAL
         /// <summary>
         /// The connection the one-argument constructor uses.
         /// </summary>
-        public const string DefaultConnectionName = "pgSqlMaster";
+        private const string DefaultConnectionName = "pgSqlMaster";
 
         private readonly string sConnectionString;
 
