@@ -179,13 +179,14 @@ CREATE FUNCTION sp_get_bm_months_temp_conn(accid text, reading_date text, prev_r
 RETURNS TABLE (tariff_code integer, category text, san_kw numeric, san_kva numeric, bm numeric,
                no_of_days integer, days_in_month integer, months integer, eff_to date)
 LANGUAGE sql STABLE AS $$
-    SELECT t.tariff, t.category, t.san_kw, t.san_kva, month_scale(p.p_to) - month_scale(p.p_from),
+    SELECT t.tariff, t.category, t.san_kw, t.san_kva, m.bm,
            p.p_to - p.p_from,
            extract(day FROM date_trunc('month', p.p_to) + interval '1 month - 1 day')::integer,
-           floor(month_scale(p.p_to) - month_scale(p.p_from))::integer, p.p_to
+           floor(m.bm)::integer, p.p_to
     FROM temp_connection t
     CROSS JOIN LATERAL (SELECT greatest(t.conn_from - 1, prev_reading::date) AS p_from,
                                least(t.conn_to, reading_date::date) AS p_to) p
+    CROSS JOIN LATERAL (SELECT month_scale(p.p_to) - month_scale(p.p_from) AS bm) m
     WHERE t.account_id = accid AND p.p_to > p.p_from
     ORDER BY p.p_to;
 $$;
