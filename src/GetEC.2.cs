@@ -304,12 +304,12 @@ namespace ZALDENIX.CALCULATION
                     double minimumAmnt = dr["minimumamnt"] is System.DBNull ? 0 : Convert.ToDouble(dr["minimumamnt"]);
                     if (ectype == 2)
                     {
-                        // When a minimum amount applies, EC is overwritten, not added, which drops
-                        // any earlier slabs and revisions.
+                        // When a minimum amount applies, it is added to EC and ends the pricing.
                         if (minimumAmnt != 0 && Units_Consumed * EC_Rate < minimumAmnt)
                         {
-                            objclsGetECTax.EC = Convert.ToDouble(minimumAmnt);
+                            objclsGetECTax.EC = objclsGetECTax.EC + Convert.ToDouble(minimumAmnt);
                             objclsGetECTax.ECDetails = "                 Minimum Amount : " + minimumAmnt + "\n";
+                            break;
                         }
                         else if (Units_Consumed <= Max_Units)
                         {
@@ -328,8 +328,9 @@ namespace ZALDENIX.CALCULATION
                     {
                         if (minimumAmnt != 0 && Units_Consumed * EC_Rate < minimumAmnt)
                         {
-                            objclsGetECTax.EC = Convert.ToDouble(minimumAmnt);
+                            objclsGetECTax.EC = objclsGetECTax.EC + Convert.ToDouble(minimumAmnt);
                             objclsGetECTax.ECDetails = "                 Minimum Amount : " + minimumAmnt + "\n";
+                            break;
                         }
                         else
                         {

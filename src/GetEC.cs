@@ -40,6 +40,7 @@ namespace ZALDENIX.CALCULATION
                 double GjUnitsElgibility = 0.0;
 
                 double BM1 = objclsGetEC.BM;
+                double GJUnits = objclsGetEC.GJ_Units;
                 objclsGetEC.EC = 0;
                 foreach (var item in objclsGetEC.lstMeterDetails)
                 {
@@ -190,7 +191,7 @@ namespace ZALDENIX.CALCULATION
                         }
                         else if ((objclsGetEC.dNetGenerationKVAH > 0 && objclsGetEC.ClientCode == 200 && objclsGetEC.TariffCategory == "HT"))
                         {
-                            if (objclsGetEC.dNetGenerationKVAH > objclsGetEC.dNetGeneration)
+                            if (objclsGetEC.dNetConsumption > objclsGetEC.dNetGenerationKVAH)
                             {
                                 objclsGetEC.Units = objclsGetEC.Units - Convert.ToDouble(objclsGetEC.dNetGenerationKVAH);
                             }
@@ -216,7 +217,7 @@ namespace ZALDENIX.CALCULATION
                         if (objclsGetEC.NoofConn > 1)
                         {
                             objclsGetEC.Units = objclsGetEC.Units / objclsGetEC.NoofConn;
-                            objclsGetEC.GJ_Units = objclsGetEC.GJ_Units / objclsGetEC.NoofConn;
+                            objclsGetEC.GJ_Units = GJUnits / objclsGetEC.NoofConn;
                         }
                         #endregion
                         // Metered HT client 200 consumers get 3% extra. With LTHT_Flag 0 it
@@ -456,7 +457,7 @@ namespace ZALDENIX.CALCULATION
                         }
                         else if ((objclsGetEC.dNetGenerationKVAH > 0 && objclsGetEC.ClientCode == 200 && objclsGetEC.TariffCategory == "HT"))
                         {
-                            if (objclsGetEC.dNetGenerationKVAH > objclsGetEC.dNetGeneration)
+                            if (objclsGetEC.dNetConsumption > objclsGetEC.dNetGenerationKVAH)
                             {
                                 objclsGetEC.Units = objclsGetEC.Units - Convert.ToDouble(objclsGetEC.dNetGenerationKVAH);
                             }
@@ -575,8 +576,6 @@ namespace ZALDENIX.CALCULATION
                 {
                     objclsGetEC.TariffCode = dtChangeTariff.Rows[i]["tariff"] is DBNull ? 0 : Convert.ToInt32(dtChangeTariff.Rows[i]["tariff"]);
                     objclsGetEC.BM = Convert.ToDouble(dtChangeTariff.Rows[i]["bm"]);
-                    sTariffCategory = dtChangeTariff.Rows[i]["category"] is DBNull ? "" : Convert.ToString(dtChangeTariff.Rows[i]["category"]);
-                    TariffCode = dtChangeTariff.Rows[i]["tariff"] is DBNull ? 0 : Convert.ToInt32(dtChangeTariff.Rows[i]["tariff"]);
 
                     // Tariff 231 is already the converted BPL tariff, so the flag is cleared to
                     // avoid a second BPL deduction.
@@ -625,9 +624,9 @@ namespace ZALDENIX.CALCULATION
                     // categories.
                     if (objclsGetEC.MCUnitsFlag != 1)
                     {
-                        // sTariffCategory and the row category both come from this row, so the 0.9
-                        // scaling applies when the row is tariff 941 in category LT. For example,
-                        // 300 becomes 270.
+                        // sTariffCategory and TariffCode hold the previous period's values, so the
+                        // 0.9 scaling applies when the category changes from HT (or tariff 941) to
+                        // LT. For example, 300 becomes 270.
                         if ((sTariffCategory == "HT" || TariffCode == 941) && Convert.ToString(dtChangeTariff.Rows[i]["category"]) == "LT")
                         {
                             objclsGetEC.Units = objclsGetEC.Units * 0.9;
@@ -820,7 +819,7 @@ namespace ZALDENIX.CALCULATION
                     if (ECType == 2)
                     {
                         // When units times rate falls below the row minimum, the minimum replaces
-                        // the running total.
+                        // the running total and ends the pricing.
                         if (minimum != 0 && (dUnits * rate) < minimum)
                         {
                             TempECBPL = Convert.ToDouble(minimum);
@@ -833,6 +832,7 @@ namespace ZALDENIX.CALCULATION
                                 Sequence = sequence,
                                 ECUnitofMeasure = Typeofmeasure
                             });
+                            break;
                         }
                         else
                         {
@@ -900,6 +900,7 @@ namespace ZALDENIX.CALCULATION
                                 Sequence = sequence,
                                 ECUnitofMeasure = Typeofmeasure
                             });
+                            break;
                         }
                         else
                         {

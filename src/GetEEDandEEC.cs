@@ -42,12 +42,12 @@ namespace ZALDENIX.CALCULATION
 
                 DataTable dt = GetLoadSlab(objclsGetEEDandEEC.AccountId, objclsGetEEDandEEC.sReadingDate, objclsGetEEDandEEC.PrevReadingDate);
                 var tempDBMD = objclsGetEEDandEEC.RecordedBMD;
+                var tempUnits = objclsGetEEDandEEC.iUnits;
 
                 var sCategory = "";
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
                     objclsGetEEDandEEC.TariffCode = dt.Rows[i]["tariff_code"] is DBNull ? 0 : Convert.ToInt32(dt.Rows[i]["tariff_code"]);
-                    sCategory = dt.Rows[i]["category"] is DBNull ? "" : Convert.ToString(dt.Rows[i]["category"]);
                     objclsGetEEDandEEC.Loadkw = Convert.ToDouble(dt.Rows[i]["san_kw"]);
                     objclsGetEEDandEEC.dContractKVALoad = Convert.ToDouble(dt.Rows[i]["san_kva"]);
                     tempBM = Convert.ToDouble(dt.Rows[i]["bm"]);
@@ -74,6 +74,8 @@ namespace ZALDENIX.CALCULATION
 
                         }
                     }
+                    // sCategory keeps this period's category for the next one.
+                    sCategory = dt.Rows[i]["category"] is DBNull ? "" : Convert.ToString(dt.Rows[i]["category"]);
                     // Restores the original reading each pass, because the 2% uplift below changes
                     // only a local copy.
                     objclsGetEEDandEEC.RecordedBMD = tempDBMD;
@@ -116,9 +118,9 @@ namespace ZALDENIX.CALCULATION
                        
                         if (loadtype == 1 && (dTempRecordedBMD) > sanloadkw && objclsGetEEDandEEC.iUnits > 0)
                         {
-                            // MCUnits is added to iUnits on every slab that qualifies, so with
-                            // several slabs it is added more than once.
-                            objclsGetEEDandEEC.iUnits = objclsGetEEDandEEC.iUnits + objclsGetEEDandEEC.MCUnits;
+                            // MCUnits is added to the units read on entry, so it counts once however
+                            // many slabs qualify.
+                            objclsGetEEDandEEC.iUnits = tempUnits + objclsGetEEDandEEC.MCUnits;
                             double excessLoadKw = dTempRecordedBMD - sanloadkw;
 
                             //EED calculation for Month bmd
@@ -133,7 +135,7 @@ namespace ZALDENIX.CALCULATION
                             }
                             else
                             {
-                                objclsGetEEDandEEC.iUnits = objclsGetEEDandEEC.iUnits + objclsGetEEDandEEC.MCUnits;
+                                objclsGetEEDandEEC.iUnits = tempUnits + objclsGetEEDandEEC.MCUnits;
                             }
 
                             double excessLoadKw = dTempRecordedBMD - dContractKVALoad;

@@ -8,8 +8,9 @@ namespace ZALDENIX.CALCULATION.Tests
         public ECTests()
         {
             Db.Revisions();
-            // 501: telescopic, minimum 50 a month; 502: telescopic, revised in 2026; 503: flat bands
-            foreach (int tariff in new[] { 501, 502, 503 })
+            // 501: telescopic, minimum 50 a month; 502: telescopic, revised in 2026; 503: flat bands;
+            // 504: telescopic, minimum 400 on the second slab
+            foreach (int tariff in new[] { 501, 502, 503, 504 })
             {
                 Db.Clear("ec_slab", tariff);
             }
@@ -17,7 +18,8 @@ namespace ZALDENIX.CALCULATION.Tests
                 (501, '2025-04-01', 1, 1, 0, 100, 3, 50), (501, '2025-04-01', 2, 1, 101, 200, 5, NULL), (501, '2025-04-01', 3, 1, 201, 99999, 7, NULL),
                 (502, '2025-04-01', 1, 1, 0, 100, 3, NULL), (502, '2025-04-01', 2, 1, 101, 99999, 5, NULL),
                 (502, '2026-04-01', 1, 1, 0, 100, 4, NULL), (502, '2026-04-01', 2, 1, 101, 99999, 6, NULL),
-                (503, '2025-04-01', 1, 2, 0, 50, 2, NULL), (503, '2025-04-01', 2, 2, 51, 200, 4, NULL), (503, '2025-04-01', 3, 2, 201, 99999, 6, NULL)");
+                (503, '2025-04-01', 1, 2, 0, 50, 2, NULL), (503, '2025-04-01', 2, 2, 51, 200, 4, NULL), (503, '2025-04-01', 3, 2, 201, 99999, 6, NULL),
+                (504, '2025-04-01', 1, 1, 0, 100, 3, NULL), (504, '2025-04-01', 2, 1, 101, 200, 5, 400), (504, '2025-04-01', 3, 1, 201, 99999, 7, NULL)");
         }
 
         private static GetEC EC(clsGetEC holder)
@@ -63,6 +65,10 @@ namespace ZALDENIX.CALCULATION.Tests
             // May on 501 (150: 550), June on 503 (150 in the 51-200 band: 600)
             GetEC g = EC(Bill("EC-3", 300, "2026-05-01", "2026-07-01", 2));
             Assert.Equal(1150, g.objclsGetEC.EC, 6);
+            // HT in May, LT from June: the LT month's 150 units are scaled by 0.9 to 135
+            Db.Account("EC-10", 501, "HT");
+            Db.History("EC-10", "2026-06-01", 501, "LT");
+            Assert.Equal(550 + 100 * 3 + 35 * 5, EC(Bill("EC-10", 300, "2026-05-01", "2026-07-01", 2)).objclsGetEC.EC, 6);
         }
 
         [Fact]
@@ -85,6 +91,8 @@ namespace ZALDENIX.CALCULATION.Tests
             GetEC g = EC(Bill("EC-5", 0, "2026-05-01", "2026-07-01", 2));
             Assert.Equal(100, g.objclsGetEC.EC, 6);
             Assert.Equal(0, g.objclsGetEC.Units, 6);
+            // 10 a month: 30 is below the minimum, which is all that is charged
+            Assert.Equal(100, EC(Bill("EC-5", 20, "2026-05-01", "2026-07-01", 2)).objclsGetEC.EC, 6);
         }
 
         [Fact]
@@ -133,11 +141,34 @@ namespace ZALDENIX.CALCULATION.Tests
             bill.lstMeterDetails.Add(new clsGetEC { sCurMnthMeterStatus = "3", Units = 10 });
             // GJ units (0) pick the first band; the meters' 30 units are charged at its rate 2
             Assert.Equal(60, EC(bill).objclsGetEC.EC, 6);
+            // Two connections: GJ 200 is 100 each, the 51-200 band; 15 units each at rate 4
+            bill = Bill("EC-9", 0, "2026-05-01", "2026-06-01", 1);
+            bill.TwoMeterFlag = 1;
+            bill.GJ_is_eligible = 1;
+            bill.GJ_Units = 200;
+            bill.NoofConn = 2;
+            bill.lstMeterDetails.Add(new clsGetEC { sCurMnthMeterStatus = "3", Units = 20 });
+            bill.lstMeterDetails.Add(new clsGetEC { sCurMnthMeterStatus = "3", Units = 10 });
+            Assert.Equal(120, EC(bill).objclsGetEC.EC, 6);
         }
 
-        private static double ECTax(double units, double bm, string reading)
+        [Fact]
+        public void HtNetGenerationComesOffWhileConsumptionExceedsIt()
         {
-            GetECTax g = new GetECTax { objclsGetECTax = new clsGetECTax { TariffCode = 502, Units = units, BM = bm, sCurMnthMeterStatus = "3", ClientCode = 100, Daydiff = 1, sReadingDate = reading } };
+            Db.Account("EC-11", 501, "HT");
+            clsGetEC bill = Bill("EC-11", 150, "2026-05-01", "2026-06-01", 1);
+            bill.ClientCode = 200;
+            bill.TariffCategory = "HT";
+            bill.dNetConsumption = 150;
+            bill.dNetGeneration = 120;
+            bill.dNetGenerationKVAH = 100;
+            // 150 - 100 kVAh = 50 units at rate 3
+            Assert.Equal(150, EC(bill).objclsGetEC.EC, 6);
+        }
+
+        private static double ECTax(double units, double bm, string reading, int tariff = 502)
+        {
+            GetECTax g = new GetECTax { objclsGetECTax = new clsGetECTax { TariffCode = tariff, Units = units, BM = bm, sCurMnthMeterStatus = "3", ClientCode = 100, Daydiff = 1, sReadingDate = reading } };
             return g.CalculateECTax(g).objclsGetECTax.EC;
         }
 
@@ -154,6 +185,13 @@ namespace ZALDENIX.CALCULATION.Tests
         {
             // 2 months under the 2026 slabs (100 x 4), 1 under the 2025 slabs (100 x 3)
             Assert.Equal(2 * 400 + 300, ECTax(300, 3, "2026-06-01"), 6);
+        }
+
+        [Fact]
+        public void TaxBaseMinimumIsAddedToTheEarlierSlabsAndEndsThePricing()
+        {
+            // 100 x 3, then 50 x 5 = 250 is below the second slab's minimum 400
+            Assert.Equal(300 + 400, ECTax(150, 1, "2026-07-01", 504), 6);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace ZALDENIX.CALCULATION.Tests
         public FCTests()
         {
             Db.Revisions();
-            foreach (int tariff in new[] { 601, 602, 603, 701 })
+            foreach (int tariff in new[] { 601, 602, 603, 701, 702 })
             {
                 Db.Clear("fc_slab", tariff);
                 Db.Clear("tariff_bmd", tariff);
@@ -21,7 +21,7 @@ namespace ZALDENIX.CALCULATION.Tests
                 (602, '2025-04-01', 1, 0, 5, 20, 2, 1), (602, '2025-04-01', 2, 6, 0, 40, 2, 1),
                 (603, '2025-04-01', 1, 0, 5, 20, 2, 2), (603, '2025-04-01', 2, 6, 0, 40, 2, 2),
                 (701, '2025-04-01', 1, 0, 0, 200, 3, 1)");
-            Db.Exec("INSERT INTO tariff_bmd (tariff_code, eff_from, bmd, loadtype) VALUES (601, '2020-01-01', 2, 1)");
+            Db.Exec("INSERT INTO tariff_bmd (tariff_code, eff_from, bmd, loadtype) VALUES (601, '2020-01-01', 2, 1), (702, '2020-01-01', 1, 3)");
         }
 
         private static GetFC FC(string account, string prev, string reading, int client = 100, double hp = 0)
@@ -123,9 +123,9 @@ namespace ZALDENIX.CALCULATION.Tests
             Assert.Equal(new DateOnly(2026, 5, 20), (DateOnly)row["eff_to"]);
         }
 
-        private static clsGetEEDandEEC EED(double demand)
+        private static clsGetEEDandEEC EED(double demand, string account = "ED-1", double mcunits = 0)
         {
-            GetEEDandEEC g = new GetEEDandEEC { objclsGetEEDandEEC = new clsGetEEDandEEC { AccountId = "ED-1", PrevReadingDate = "2026-05-01", sReadingDate = "2026-06-01", ClientCode = 100, TariffCategory = "LT", RecordedBMD = demand, MeterConstant = 1, iUnits = 500, FCRate = 50, VEU = 10, LastECRate = 5 } };
+            GetEEDandEEC g = new GetEEDandEEC { objclsGetEEDandEEC = new clsGetEEDandEEC { AccountId = account, MCUnits = mcunits, PrevReadingDate = "2026-05-01", sReadingDate = "2026-06-01", ClientCode = 100, TariffCategory = "LT", RecordedBMD = demand, MeterConstant = 1, iUnits = 500, FCRate = 50, VEU = 10, LastECRate = 5 } };
             return g.CalcExcesEnergyAndDemand(g).objclsGetEEDandEEC;
         }
 
@@ -139,6 +139,21 @@ namespace ZALDENIX.CALCULATION.Tests
             Assert.Equal(200, result.EED, 6);
             Assert.Equal(100, result.EEC, 6);
             Assert.Equal(0, EED(7).EED, 6);
+        }
+
+        [Fact]
+        public void LoadChangeInsideTheBillAddsMcUnitsOnce()
+        {
+            // Periods of 14/30 and 16/30 month, both above the sanctioned load
+            Db.Account("ED-2", 601, kw: 8);
+            Db.History("ED-2", "2026-05-16", 601, kw: 9);
+            Assert.Equal(520, EED(10, "ED-2", 20).iUnits, 6);
+            // HT to LT: the LT period's kVA contract is its 8 kW; 1 kVA x 50 x 14/30 + 3 kVA x 50 x 16/30
+            Db.Account("ED-3", 702, "HT", 9, 10);
+            Db.History("ED-3", "2026-05-16", 702, "LT", 8);
+            clsGetEEDandEEC result = EED(11, "ED-3", 20);
+            Assert.Equal(23.33 + 80, result.EED, 6);
+            Assert.Equal(520, result.iUnits, 6);
         }
     }
 }
