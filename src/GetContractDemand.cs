@@ -250,18 +250,13 @@ namespace ZALDENIX.CALCULATION
                         LoadTariffFlag = objGetFC.LoadTariffFlag
                     });
                 }
-                // Clearing keeps slabs of one period from being scaled again with the next
-                // period's BM.
-                objGetContractDemand.lstFCSlabDetails.Clear();
-
-                // dBMDCalcRate is set only once, while it is still zero; the check reads the same
-                // list cleared just above, so it sees the count after clearing.
+                // dBMDCalcRate is set only once, while it is still zero, from this period's lines.
                 if ((objGetContractDemand.objclsGetContractDemand.dBMDCalcRate) == 0 && lstFCSlabDetails.Count > 0)
                 {
-                    if (objGetContractDemand.objclsGetContractDemand.TariffCode == 211 || objGetContractDemand.objclsGetContractDemand.TariffCode == 212)
+                    if ((objGetContractDemand.objclsGetContractDemand.TariffCode == 211 || objGetContractDemand.objclsGetContractDemand.TariffCode == 212) && lstFCSlabDetails.Count > 1)
                     {
-                        // Tariffs 211 and 212 take the second slab's rate and need at least two
-                        // slabs; index 1 throws with only one.
+                        // Tariffs 211 and 212 take the second slab's rate when there are two
+                        // slabs, else the first.
                         objGetContractDemand.objclsGetContractDemand.dBMDCalcRate = lstFCSlabDetails[1].FCRateSlab;
                     }
                     else
@@ -269,6 +264,9 @@ namespace ZALDENIX.CALCULATION
                         objGetContractDemand.objclsGetContractDemand.dBMDCalcRate = lstFCSlabDetails[0].FCRateSlab;
                     }
                 }
+                // Clearing keeps slabs of one period from being scaled again with the next
+                // period's BM.
+                objGetContractDemand.lstFCSlabDetails.Clear();
             }
             catch (Exception ex)
             {

@@ -549,20 +549,22 @@ namespace ZALDENIX.CALCULATION
                 DataTable dtChangeTariff = GetTariffChangeSlab(objclsGetEC.AccountId, objclsGetEC.sReadingDate, objclsGetEC.PreveiousReadingDate);
 
                 // First pass over the tariff periods. It sums bm across every period not on tariff
-                // 114, keeps the bm of the last 114 period, and leaves TempMCConsump holding only
-                // the last row's mcunits, because mcunitsHT stays 0.
+                // 114, keeps the bm of the last 114 period, and sums every row's mcunits into
+                // TempMCConsump.
                 for (int i = 0; i < dtChangeTariff.Rows.Count; i++)
                 {
                     if (Convert.ToInt32(dtChangeTariff.Rows[i]["tariff"] is DBNull ? 0 : Convert.ToInt32(dtChangeTariff.Rows[i]["tariff"])) != 114)
                     {
                         BMTemp += Convert.ToDouble(dtChangeTariff.Rows[i]["bm"]);
-                        objclsGetEC.TempMCConsump = mcunitsHT + Convert.ToDouble(dtChangeTariff.Rows[i]["mcunits"]);
+                        mcunitsHT = mcunitsHT + Convert.ToDouble(dtChangeTariff.Rows[i]["mcunits"]);
+                        objclsGetEC.TempMCConsump = mcunitsHT;
                     }
                     else
                     {
                         BMTemp1 = Convert.ToDouble(dtChangeTariff.Rows[i]["bm"]);
                         objclsGetEC.BM = BMTemp1;
-                        objclsGetEC.TempMCConsump = mcunitsHT + Convert.ToDouble(dtChangeTariff.Rows[i]["mcunits"]);
+                        mcunitsHT = mcunitsHT + Convert.ToDouble(dtChangeTariff.Rows[i]["mcunits"]);
+                        objclsGetEC.TempMCConsump = mcunitsHT;
                     }
 
                 }

@@ -407,9 +407,9 @@ namespace ZALDENIX.CALCULATION
                 for (int i = 0; i < dttarifftempEC.Rows.Count; i++)
                 {
                     TempTariffBM = TempTariffBM + Convert.ToDouble(dttarifftempEC.Rows[i]["bm"]);
-                    // TempMCConsump is only 0 and never accumulates, so each row overwrites
-                    // TempMCConsump. After the loop it holds the last row's mcunits.
-                    objclsGetED.TempMCConsump = TempMCConsump + Convert.ToDouble(dttarifftempEC.Rows[i]["mcunits"]);
+                    // TempMCConsump sums the mcunits of every row.
+                    TempMCConsump = TempMCConsump + Convert.ToDouble(dttarifftempEC.Rows[i]["mcunits"]);
+                    objclsGetED.TempMCConsump = TempMCConsump;
                 }
 
                 double AssingUnits;
@@ -625,11 +625,9 @@ namespace ZALDENIX.CALCULATION
                     }
                     // For EDType 2, only the first row that matches is priced, and the loop
                     // breaks. A minimum amount or the BPLUM flag sets the total directly instead
-                    // of adding to it.
+                    // of adding to it; a minimum amount also ends the loop.
                     if (EDType == 2)
                     {
-                        // The minimum-amount branch leaves the loop running, so later rows can
-                        // still add to or replace the total.
                         if (MinimumAmount != 0.0 && ((sRemUnits * Rate) < MinimumAmount)) // if slabamount is less than minimum amount then assigned minimum amount
                         {
                             sTotEDChrgSlab = Convert.ToDouble(MinimumAmount);
@@ -642,6 +640,7 @@ namespace ZALDENIX.CALCULATION
                                 Sequence = sequence,
                                 EDUnitofMeasure = ecUnits
                             });
+                            break;
                         }
                         //else if the units were converted to tariff change before calculating EC then
                         else if (BPLUM_TO_METERED == 1)
@@ -709,10 +708,10 @@ namespace ZALDENIX.CALCULATION
                     }
                     else
                     {
-                        // if slabamount is less than minimum amount then assigned minimum amount
+                        // if slabamount is less than minimum amount then the minimum amount is added and ends the loop
                         if (MinimumAmount != 0.0 && ((sRemUnits * Rate) < MinimumAmount))
                         {
-                            objclsgetec.TempED = Convert.ToDouble(MinimumAmount);
+                            sTotEDChrgSlab = sTotEDChrgSlab + Convert.ToDouble(MinimumAmount);
                             objclsgetec.EDDetails = "                 Minimum Amount : " + MinimumAmount + "\n";
                             objGetECTemp.lstEDSlabDetails.Add(new clsGetElectricityDuty()
                                 {
@@ -722,6 +721,7 @@ namespace ZALDENIX.CALCULATION
                                     Sequence = sequence,
                                     EDUnitofMeasure = ecUnits
                                 });
+                            break;
                         }
                         else
                         {

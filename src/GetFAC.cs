@@ -395,11 +395,14 @@ namespace ZALDENIX.CALCULATION
             try
             {
                 DataTable dt = GetFACCharges(FACDate, objclsGetFAC.TariffCode, objclsGetFAC.sReadingDate);
+                objclsGetFAC.dFACRate = 0;
+                objclsGetFAC.dFACAmount = 0;
+                objclsGetFAC.dFACUnits = 0;
                 foreach (DataRow item in dt.Rows)
                 {
                     objclsGetFAC.dFACRate = Convert.ToDouble(item["FAC_amount"]);
                     // If several rows come back, the last row's rate wins. If none come back, the
-                    // previous period's amount is returned again.
+                    // amount is 0.
                     objclsGetFAC.dFACAmount = objclsGetFAC.dFACRate * UnitsPerMonth * dPartialMonths;
                     objclsGetFAC.dFACUnits = UnitsPerMonth * dPartialMonths;
                 }

@@ -311,10 +311,10 @@ namespace ZALDENIX.CALCULATION
 
                         if (iLoadType == 1 && objClsGetCal.TariffCategory == "LT")
                         {
-                            // Load above this slab's top fills the whole slab and carries the rest
-                            // on; otherwise the remainder is charged here and zeroed, so later kW
-                            // slabs add 0.
-                            if (dContractKWLoad > dToLoad && dToLoad > 0 && dToLoad != 0)
+                            // Remaining load above this slab's width fills the whole slab and
+                            // carries the rest on; otherwise the remainder is charged here and
+                            // zeroed, so later kW slabs add 0.
+                            if (dContractKWLoad > Units && dToLoad > 0 && dToLoad != 0)
                             {
                                 dContractKWLoad = dContractKWLoad - Units;
 
@@ -350,7 +350,9 @@ namespace ZALDENIX.CALCULATION
                         }
                         else if (iLoadType == 2 && objClsGetCal.TariffCategory == "LT")
                         {
-                            if (dContractHP > dToLoad && dRate > 0 && dToLoad != 0)
+                            // Telescopic slabs compare the remaining HP with the slab's width;
+                            // fc_type 2 compares the whole HP with the slab's top.
+                            if (dContractHP > (iFCType == 2 ? dToLoad : Units) && dRate > 0 && dToLoad != 0)
                             {
                                 // With fc_type 2, a load above the slab top skips the slab, so it
                                 // is charged only by the slab that contains it.
@@ -413,8 +415,8 @@ namespace ZALDENIX.CALCULATION
 
                         else if (iLoadType == 4)
                         {
-                            // An open-ended slab (toload 0) takes the whole HP load as its width,
-                            // so it always matches.
+                            // Units is the slab's top; an open-ended slab (toload 0) takes the whole
+                            // HP load, so it always matches.
                             if (dFromLoad == 0)                                                      
                             {
                                 Units = (dToLoad - dFromLoad);
@@ -425,7 +427,7 @@ namespace ZALDENIX.CALCULATION
                             }
                             else
                             {
-                                Units = (dToLoad - dFromLoad) + 1;
+                                Units = dToLoad;
                             }
                             if (dContractHP != 0)
                             {
@@ -527,14 +529,12 @@ namespace ZALDENIX.CALCULATION
                         });
                     }
                 }
-                objGetFC.lstFCSlabDetails.Clear();
 
-                // Reads this instance's lstFCSlabDetails, not objGetFC's list emptied just above.
-                // Tariffs 211/212 for client 100 use the second slab's rate, which needs at least
-                // 2 lines there.
+                // Reads this period's lines before they are cleared. Tariffs 211/212 for client 100
+                // use the second slab's rate when there are 2 lines, else the first.
                 if ((objGetFC.objclsGetFC.dBMDCalcRate == 0) && (lstFCSlabDetails.Count > 0))
                 {
-                    if ((objGetFC.objclsGetFC.TariffCode == 211 || objGetFC.objclsGetFC.TariffCode == 212) && (objGetFC.objclsGetFC.ClientCode == 100))
+                    if ((objGetFC.objclsGetFC.TariffCode == 211 || objGetFC.objclsGetFC.TariffCode == 212) && (objGetFC.objclsGetFC.ClientCode == 100) && (lstFCSlabDetails.Count > 1))
                     {
                         objGetFC.objclsGetFC.dBMDCalcRate = lstFCSlabDetails[1].FCRateSlab;
                     }
@@ -543,6 +543,7 @@ namespace ZALDENIX.CALCULATION
                         objGetFC.objclsGetFC.dBMDCalcRate = lstFCSlabDetails[0].FCRateSlab;
                     }
                 }
+                objGetFC.lstFCSlabDetails.Clear();
 
             }
             catch (Exception ex)

@@ -79,10 +79,10 @@ namespace ZALDENIX.CALCULATION
                 }
                 else
                 {
-                    // Other clients always round up. 1234.10 gives FinalNetAmount 1235 and
-                    // RoundoffAmnt 0.90.
+                    // Other clients always round the two-decimal amount up. 1234.10 gives
+                    // FinalNetAmount 1235 and RoundoffAmnt 0.90.
                     RoundoffNetAmount = Convert.ToDouble(NetAmnt.ToString("0##.##"));
-                    objclsGetNetAmount.FinalNetAmount = Math.Ceiling(NetAmnt);
+                    objclsGetNetAmount.FinalNetAmount = Math.Ceiling(RoundoffNetAmount);
                     objclsGetNetAmount.RoundoffAmnt = objclsGetNetAmount.FinalNetAmount - RoundoffNetAmount;
                 }
                 

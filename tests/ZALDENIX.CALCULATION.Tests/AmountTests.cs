@@ -103,6 +103,11 @@ namespace ZALDENIX.CALCULATION.Tests
             Assert.Equal(5125.2, result.NetAmount, 6);
             Assert.Equal(0.8, result.RoundoffAmnt, 6);
             Assert.Equal(0, result.tdsAmount, 6);
+            // 1000 + 0.1 + 0.2 + 0.7 is a whole 1001, though its double lies just above it
+            GetNetAmount g = new GetNetAmount { objclsGetNetAmount = new clsGetNetAmount { ClientCode = 200, sCurMnthMeterStatus = "3", BillAmount = 1000, dCrossSubsidyCharges = 0.1, dAdditionalChargesNonCaptiveRegenrators = 0.2, dWheeledEnergyCaptiveTax = 0.7 } };
+            result = g.CalcNetAmount(g).objclsGetNetAmount;
+            Assert.Equal(1001, result.FinalNetAmount, 6);
+            Assert.Equal(0, result.RoundoffAmnt, 6);
         }
 
         [Fact]

@@ -69,6 +69,10 @@ namespace ZALDENIX.CALCULATION.Tests
             Db.Account("EC-10", 501, "HT");
             Db.History("EC-10", "2026-06-01", 501, "LT");
             Assert.Equal(550 + 100 * 3 + 35 * 5, EC(Bill("EC-10", 300, "2026-05-01", "2026-07-01", 2)).objclsGetEC.EC, 6);
+            // MC units of 30 in May and 60 in June come off April: 300 = 100 x 3 + 100 x 5 + 100 x 7
+            Db.Account("EC-12", 501);
+            Db.Exec("INSERT INTO account_history (account_id, eff_from, tariff, mc_units) VALUES ('EC-12', '2026-05-02', 501, 30), ('EC-12', '2026-06-02', 501, 60)");
+            Assert.Equal(1500 + 30 * 3 + 60 * 3, EC(Bill("EC-12", 390, "2026-04-01", "2026-07-01", 3)).objclsGetEC.EC, 6);
         }
 
         [Fact]
@@ -163,6 +167,16 @@ namespace ZALDENIX.CALCULATION.Tests
             bill.dNetGeneration = 120;
             bill.dNetGenerationKVAH = 100;
             // 150 - 100 kVAh = 50 units at rate 3
+            Assert.Equal(150, EC(bill).objclsGetEC.EC, 6);
+            // the same on a two-meter account's meter
+            bill = Bill("EC-11", 0, "2026-05-01", "2026-06-01", 1);
+            bill.ClientCode = 200;
+            bill.TariffCategory = "HT";
+            bill.dNetConsumption = 150;
+            bill.dNetGeneration = 120;
+            bill.dNetGenerationKVAH = 100;
+            bill.TwoMeterFlag = 1;
+            bill.lstMeterDetails.Add(new clsGetEC { sCurMnthMeterStatus = "3", Units = 150 });
             Assert.Equal(150, EC(bill).objclsGetEC.EC, 6);
         }
 

@@ -10,17 +10,22 @@ namespace ZALDENIX.CALCULATION.Tests
         public FCTests()
         {
             Db.Revisions();
-            foreach (int tariff in new[] { 601, 602, 603, 701, 702 })
+            foreach (int tariff in new[] { 211, 212, 601, 602, 603, 604, 605, 606, 607, 701, 702 })
             {
                 Db.Clear("fc_slab", tariff);
                 Db.Clear("tariff_bmd", tariff);
             }
-            // 601: kW slabs; 602/603: HP slabs, 603 whole HP at its band; 701: kVA
+            // 601: kW slabs; 602/603: HP slabs, 603 whole HP at its band; 701: kVA;
+            // three slabs: 604 kW, 605 HP, 606 whole HP at its band, 607 kW priced by HP band
             Db.Exec(@"INSERT INTO fc_slab (tariff_code, tariff_date, sequence, fromload, toload, rate, loadtype, fc_type) VALUES
                 (601, '2025-04-01', 1, 0, 5, 30, 1, 1), (601, '2025-04-01', 2, 6, 0, 50, 1, 1),
                 (602, '2025-04-01', 1, 0, 5, 20, 2, 1), (602, '2025-04-01', 2, 6, 0, 40, 2, 1),
                 (603, '2025-04-01', 1, 0, 5, 20, 2, 2), (603, '2025-04-01', 2, 6, 0, 40, 2, 2),
-                (701, '2025-04-01', 1, 0, 0, 200, 3, 1)");
+                (701, '2025-04-01', 1, 0, 0, 200, 3, 1), (211, '2025-04-01', 1, 0, 5, 30, 1, 1), (211, '2025-04-01', 2, 6, 0, 50, 1, 1), (212, '2025-04-01', 1, 0, 0, 40, 1, 1),
+                (604, '2025-04-01', 1, 0, 5, 30, 1, 1), (604, '2025-04-01', 2, 6, 10, 50, 1, 1), (604, '2025-04-01', 3, 11, 0, 70, 1, 1),
+                (605, '2025-04-01', 1, 0, 5, 20, 2, 1), (605, '2025-04-01', 2, 6, 10, 40, 2, 1), (605, '2025-04-01', 3, 11, 0, 60, 2, 1),
+                (606, '2025-04-01', 1, 0, 5, 20, 2, 2), (606, '2025-04-01', 2, 6, 10, 40, 2, 2), (606, '2025-04-01', 3, 11, 0, 60, 2, 2),
+                (607, '2025-04-01', 1, 0, 5, 10, 4, 1), (607, '2025-04-01', 2, 6, 10, 20, 4, 1), (607, '2025-04-01', 3, 11, 0, 30, 4, 1)");
             Db.Exec("INSERT INTO tariff_bmd (tariff_code, eff_from, bmd, loadtype) VALUES (601, '2020-01-01', 2, 1), (702, '2020-01-01', 1, 3)");
         }
 
@@ -40,6 +45,20 @@ namespace ZALDENIX.CALCULATION.Tests
             Assert.Equal(600, g.objclsGetFC.FC, 6);
             Assert.Equal(new[] { 5.0, 3.0 }, g.lstFCSlabDetailsTemp.Select(l => l.FCUnitsSlab));
             Assert.Equal(new[] { 300.0, 300.0 }, g.lstFCSlabDetailsTemp.Select(l => l.FCSlabAmount));
+            Assert.Equal(30, g.objclsGetFC.dBMDCalcRate, 6);
+            // three slabs: 5 x 30 + 5 x 50 + 2 x 70
+            Db.Account("FC-1", 604, kw: 12);
+            Assert.Equal(540, FC("FC-1", "2026-05-01", "2026-06-01").objclsGetFC.FC, 6);
+        }
+
+        [Fact]
+        public void Tariffs211And212TakeTheSecondSlabsRateForDemand()
+        {
+            Db.Account("FC-5", 211, kw: 8);
+            Assert.Equal(50, FC("FC-5", "2026-05-01", "2026-06-01").objclsGetFC.dBMDCalcRate, 6);
+            // a tariff of one slab has one line: its rate
+            Db.Account("FC-5", 212, kw: 3);
+            Assert.Equal(40, FC("FC-5", "2026-05-01", "2026-06-01").objclsGetFC.dBMDCalcRate, 6);
         }
 
         [Fact]
@@ -51,6 +70,19 @@ namespace ZALDENIX.CALCULATION.Tests
             Db.Account("FC-2", 603);
             // fc_type 2: 7.5 HP x 40
             Assert.Equal(300, FC("FC-2", "2026-05-01", "2026-06-01", hp: 7.5).objclsGetFC.FC, 6);
+            // three slabs: 5 x 20 + 5 x 40 + 2 x 60; fc_type 2: 8 HP x 40
+            Db.Account("FC-2", 605);
+            Assert.Equal(420, FC("FC-2", "2026-05-01", "2026-06-01", hp: 12).objclsGetFC.FC, 6);
+            Db.Account("FC-2", 606);
+            Assert.Equal(320, FC("FC-2", "2026-05-01", "2026-06-01", hp: 8).objclsGetFC.FC, 6);
+        }
+
+        [Fact]
+        public void KwLoadAtTheRateOfItsHpBand()
+        {
+            Db.Account("FC-6", 607, kw: 6);
+            // 8 HP lies in the 6-10 band: 6 kW x 20
+            Assert.Equal(120, FC("FC-6", "2026-05-01", "2026-06-01", hp: 8).objclsGetFC.FC, 6);
         }
 
         [Fact]
@@ -82,6 +114,7 @@ namespace ZALDENIX.CALCULATION.Tests
             // 100 kVA x 200 x 2 months
             Assert.Equal(40000, g.objclsGetContractDemand.FC, 6);
             Assert.Equal(40000, g.lstFCSlabDetailsTemp.Single().FCSlabAmount, 6);
+            Assert.Equal(200, g.objclsGetContractDemand.dBMDCalcRate, 6);
 
             Db.Account("CD-1", 701, "HT", kw: 45);
             g = new GetContractDemand { objclsGetContractDemand = new clsGetContractDemand { AccountId = "CD-1", PrevReadingDate = "2026-05-01", sReadingDate = "2026-06-01", ClientCode = 200 } };
