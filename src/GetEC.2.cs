@@ -334,13 +334,14 @@ namespace ZALDENIX.CALCULATION
                         }
                         else
                         {
-                            // Incremental slab: 150 units over slabs of 100 at rate 3 and an open
-                            // slab at rate 5 gives 300+250=550. A tounits of 0 marks the open top
-                            // slab.
-                            if (Units_Consumed > Max_Units && Max_Units > 0)
+                            // Incremental slab of bounds fromunits to tounits: 0-100 holds 100 units
+                            // and 101-200 another 100, so 250 units at rates 3, 5 and 7 give
+                            // 300+500+350=1150. A tounits of 0 marks the open top slab.
+                            double Slab_Units = Convert.ToDouble(dr["fromunits"]) == 0 ? Max_Units : Max_Units - Convert.ToDouble(dr["fromunits"]) + 1;
+                            if (Units_Consumed > Slab_Units && Max_Units > 0)
                             {
-                                Units_Consumed = Units_Consumed - Max_Units;
-                                objclsGetECTax.EC = objclsGetECTax.EC + (Max_Units * EC_Rate);
+                                Units_Consumed = Units_Consumed - Slab_Units;
+                                objclsGetECTax.EC = objclsGetECTax.EC + (Slab_Units * EC_Rate);
                             }
                             else
                             {

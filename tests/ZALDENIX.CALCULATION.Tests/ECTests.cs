@@ -207,5 +207,12 @@ namespace ZALDENIX.CALCULATION.Tests
             // 100 x 3, then 50 x 5 = 250 is below the second slab's minimum 400
             Assert.Equal(300 + 400, ECTax(150, 1, "2026-07-01", 504), 6);
         }
+
+        [Fact]
+        public void TaxBaseFillsEachSlabByItsWidth()
+        {
+            // 100 x 3 + 100 x 5 + 50 x 7
+            Assert.Equal(1150, ECTax(250, 1, "2026-07-01", 501), 6);
+        }
     }
 }
