@@ -298,6 +298,7 @@ namespace ZALDENIX.CALCULATION
                     // consumed units.
                     Int32 ectype = Convert.ToInt32(dr["ectype"]);
                     double Max_Units = Convert.ToDouble(dr["tounits"]);
+                    double From_Units = Convert.ToDouble(dr["fromunits"]);
                     double EC_Rate = Convert.ToDouble(dr["rate"]);
                     int sequence = Convert.ToInt32(dr["sequence"]);
 
@@ -337,7 +338,7 @@ namespace ZALDENIX.CALCULATION
                             // Incremental slab of bounds fromunits to tounits: 0-100 holds 100 units
                             // and 101-200 another 100, so 250 units at rates 3, 5 and 7 give
                             // 300+500+350=1150. A tounits of 0 marks the open top slab.
-                            double Slab_Units = Convert.ToDouble(dr["fromunits"]) == 0 ? Max_Units : Max_Units - Convert.ToDouble(dr["fromunits"]) + 1;
+                            double Slab_Units = From_Units == 0 ? Max_Units : Max_Units - From_Units + 1;
                             if (Units_Consumed > Slab_Units && Max_Units > 0)
                             {
                                 Units_Consumed = Units_Consumed - Slab_Units;

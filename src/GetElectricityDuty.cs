@@ -708,7 +708,8 @@ namespace ZALDENIX.CALCULATION
                     }
                     else
                     {
-                        // if slabamount is less than minimum amount then the minimum amount is added and ends the loop
+                        // if slabamount is less than minimum amount then the minimum amount is
+                        // added and ends the loop
                         if (MinimumAmount != 0.0 && ((sRemUnits * Rate) < MinimumAmount))
                         {
                             sTotEDChrgSlab = sTotEDChrgSlab + Convert.ToDouble(MinimumAmount);
